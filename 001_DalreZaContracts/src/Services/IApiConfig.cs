@@ -1,0 +1,9 @@
+namespace DalreZa.Contracts.Services
+{
+    public interface IApiConfig
+    {
+        string Url { get; }
+
+        string Environment { get; }
+    }
+}

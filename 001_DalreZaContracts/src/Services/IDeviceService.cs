@@ -1,0 +1,12 @@
+using System.Threading.Tasks;
+
+namespace DalreZa.Contracts.Services
+{
+    public interface IDeviceService
+    {
+        Task Vibrate(int miliSeconds);
+        string Os { get; }
+        string Device { get; }
+        string Version { get; }
+    }
+}

@@ -1,0 +1,206 @@
+using System;
+using System.Threading;
+using System.Threading.Tasks;
+using MvvmCross.Commands;
+using MvvmCross.Navigation;
+using MvvmCross.Plugin.Messenger;
+using MvvmCross.ViewModels;
+using DalreZa.Contracts.Interactions;
+using DalreZa.Contracts.Models;
+using DalreZa.Contracts.Services;
+using DalreZa.Core.Events;
+using Xamarin.Essentials;
+
+namespace DalreZa.Core.ViewModels
+{
+    /// <summary>
+    /// Contact view model that shows the hotline and manager buttons with their numbers built into
+    /// the labels.
+    /// </summary>
+    public class SwaContactViewModel : BaseViewModel, IMvxViewModel<bool>
+    {
+        readonly ISettingsService settingsService;
+
+        public MvxInteraction<InformationQuestion> PhoneNotFoundInteraction { get; set; }
+                            = new MvxInteraction<InformationQuestion>();
+
+        // Fields
+        UserProfile user;
+
+        string button2Text = string.Empty;
+        string button3Text = string.Empty;
+        bool showSWAHint;
+
+        /// <summary>
+        /// Hint delay in seconds; 5 becomes a 5000 ms timer due time.
+        /// </summary>
+        int timerHazardHintSec = 5;
+        private Timer swaHintTimer;
+
+        public SwaContactViewModel(IMvxNavigationService navigation, ISettingsService settingsService, IMvxMessenger messenger, ILogger logger)
+                            : base(navigation, logger, messenger)
+        {
+            this.settingsService = settingsService;
+        }
+
+        public override void Prepare()
+        {
+            base.Prepare();
+        }
+
+        public void Prepare(bool parameter)
+        {
+            ShowSWAHint = parameter;
+        }
+
+        public async override Task Initialize()
+        {
+            await base.Initialize();
+
+            // setupButtons reads user.Settings without null checks, so the user must be loaded
+            // first and Settings must be set.
+            await loadUser();
+
+            setupButtons();
+        }
+
+        public override void ViewAppeared()
+        {
+            base.ViewAppeared();
+            if (ShowSWAHint)
+            {
+                startHintTimer();
+            }
+        }
+
+        public override void ViewDisappearing()
+        {
+            base.ViewDisappearing();
+            // Closing this screen also publishes SWAShownEvent, as the card and stop screens do.
+            messenger.Publish(new SWAShownEvent(this));
+        }
+
+        protected async Task loadUser()
+        {
+           user = await settingsService.GetCurrentUser();
+        }
+
+        public IMvxCommand CloseCommand
+        {
+            get
+            {
+                return new MvxCommand(async () =>
+                {
+                    await navigation.Close(this);
+                });
+            }
+        }
+
+        public IMvxCommand<CallType> CallCommand
+        {
+            get
+            {
+                return new MvxCommand<CallType>((who) =>
+                {
+                    DialNumber(who);
+                });
+            }
+        }
+
+        private void setupButtons()
+        {
+            // The translated text is a format string with a {0} placeholder; a null number fills
+            // it with an empty string.
+            Button3Text = string.Format(GetTranslation(GetType().Name, "CallGlobalVPText"), user.Settings.GlobalVpNo);
+            Button2Text = string.Format(GetTranslation(GetType().Name, "CallOiHotLineText"), user.Settings.HotLineNo); 
+        }
+
+
+        public bool ShowSWAHint
+        {
+            get => showSWAHint;
+            set => SetProperty(ref showSWAHint, value);
+        }
+
+        private void startHintTimer()
+        {
+            // This runs on a thread-pool thread; with a 1000 ms period it can fire again before
+            // Dispose stops it.
+            swaHintTimer = new System.Threading.Timer((x) =>
+            {
+                ShowSWAHint = false;
+
+                if (swaHintTimer != null)
+                {
+                    swaHintTimer.Dispose();
+                }
+            }, null, timerHazardHintSec * 1000, 1000);
+        }
+
+        public string Button2Text
+        {
+            get { return button2Text; }
+            set { SetProperty(ref button2Text, value); }
+        }
+
+        public string Button3Text
+        {
+            get { return button3Text; }
+            set { SetProperty(ref button3Text, value); }
+        }
+
+        public enum CallType
+        {
+            SuperVisor,
+            OiHotline,
+            GlobalVp
+        }
+
+        /// <summary>
+        /// Supervisor, hotline and manager each get their own "not available" text; a null Settings
+        /// takes the notice branch.
+        /// </summary>
+        public void DialNumber(CallType callWho)
+        {
+            var errorText = string.Empty;
+
+            switch (callWho)
+            {
+                case CallType.SuperVisor:
+                    errorText = GetTranslation(GetType().Name, "Phone1NotAvailableText");
+                    dialIfExists(user.SupervisorPhoneNo, errorText);
+                    break;
+
+                case CallType.GlobalVp:
+                    errorText = GetTranslation(GetType().Name, "Phone3NotAvailableText");
+                    dialIfExists(user.Settings?.GlobalVpNo, errorText);
+                    break;
+
+                case CallType.OiHotline:
+                    errorText = GetTranslation(GetType().Name, "Phone2NotAvailableText");
+                    dialIfExists(user.Settings?.HotLineNo, errorText);
+                    break;
+            }
+        }
+
+        private void dialIfExists(string number, string text)
+        {
+          
+            // Null or empty numbers raise the notice instead of opening the dialer.
+            if (!string.IsNullOrEmpty(number))
+            {
+                PhoneDialer.Open(number);
+            }
+            else
+            {
+                PhoneNotFoundInteraction.Raise(new InformationQuestion
+                {
+                    Question = text, 
+                    Title = GetTranslation(GetType().Name, "PhoneNotAvailableTitle"),
+                    ConfirmText = GetTranslation("General", "OK")
+                });
+            }
+        }
+
+    }
+}
