@@ -133,7 +133,7 @@ namespace DalreZa.Droid
         protected override void OnInfoInteractionRequested(object sender, MvxValueEventArgs<DalreZa.Contracts.Interactions.InformationQuestion> eventArgs)
         {
             var questions = (IList<CheckListItem>)eventArgs.Value.Object;
-            bool hasHazard = questions.Any(x => x.Status == CheckItemStatus.Hazardous);
+            bool hasHazard = questions.Any(x => x.Status == CheckItemStatus.Red);
             RunOnUiThread(() =>
             {
                 SWADoneDialog dialog = new SWADoneDialog(this, hasHazard, () =>
@@ -175,7 +175,7 @@ namespace DalreZa.Droid
         /// </summary>
         private void CheckItemStatusChanged(CheckListItem item, CheckItemStatus oldStatus)
         {
-            if(item.Status == CheckItemStatus.Hazardous)
+            if(item.Status == CheckItemStatus.Red)
             {
                 ConfirmDialog(item, oldStatus);
             }
@@ -321,8 +321,8 @@ namespace DalreZa.Droid
             // Binding PhoneNotFoundInteraction again runs its setter, which unhooks the previous
             // handler before hooking the new one, so the handler never fires twice.
             set.Bind(this).For(v => v.PhoneNotFoundInteraction).To(vm => vm.PhoneNotFoundInteraction).OneWay();
-            set.Bind(supervisorCall).For("Click").To(vm => vm.CallCommand).CommandParameter(CallType.OiHotlineSupervisor);
-            set.Bind(vpCall).For("Click").To(vm => vm.CallCommand).CommandParameter(CallType.VPOperationalIntegrityOffice);
+            set.Bind(supervisorCall).For("Click").To(vm => vm.CallCommand).CommandParameter(CallType.SuperVisor);
+            set.Bind(vpCall).For("Click").To(vm => vm.CallCommand).CommandParameter(CallType.GlobalVp);
             set.Bind(hotLineCall).For("Click").To(vm => vm.CallCommand).CommandParameter(CallType.OiHotline);
 
             set.Apply();
@@ -369,7 +369,7 @@ namespace DalreZa.Droid
             // The count runs after the item has taken the hazardous status, so the first hazard
             // counts as 1 and opens the stop dialog. A second hazard makes the count 2 and skips
             // it.
-            if (ViewModel.CheckItems.Count(x => x.Status == CheckItemStatus.Hazardous) <= 1)
+            if (ViewModel.CheckItems.Count(x => x.Status == CheckItemStatus.Red) <= 1)
             {
                 StopDialog();
             }

@@ -7,7 +7,7 @@ namespace DalreZa.Contracts.Services
     {
         Task<bool> SaveSettings<TSettings>(string key, TSettings model);
 
-        Task<TSettings> LoadSettings<TSettings>(string key);
+        Task<TSettings> LoadSettings<TSettings>(string key) where TSettings : new();
 
         Task ClearSetting(string key);
 

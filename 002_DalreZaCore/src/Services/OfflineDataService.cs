@@ -68,8 +68,8 @@ namespace DalreZa.Core.Services
                     CheckListId = checkListId,
                     CheckListName = checkListName,
                     LocationName = profile.LocationText,
-                    SynchronizationStatus = SynchronizationStatus.Waiting,
-                    SWA = checkListItems.Any(e => e.Status == CheckItemStatus.Deviation),
+                    SynchronizationStatus = SynchronizationStatus.New,
+                    SWA = checkListItems.Any(e => e.Status == CheckItemStatus.Red),
                     Details = mapper.Map<IList<HistoryInspectionDetail>>(checkListItems)
                 };
                 await db.AddAsync(inspection);
@@ -107,10 +107,10 @@ namespace DalreZa.Core.Services
                 // Only inspections already past Waiting are moved to Error and get their SWA flag
                 // recomputed, so GetUpdatedInspections picks them up again for upload. An
                 // inspection still Waiting keeps its status and its SWA value from creation.
-                if(inspection.SynchronizationStatus != SynchronizationStatus.Waiting)
+                if(inspection.SynchronizationStatus != SynchronizationStatus.New)
                 {
-                    inspection.SynchronizationStatus = SynchronizationStatus.Error;
-                    inspection.SWA = inspectionDetails.Any(e => e.Status == Status.Deviation);
+                    inspection.SynchronizationStatus = SynchronizationStatus.Updated;
+                    inspection.SWA = inspectionDetails.Any(e => e.Status == Status.Red);
                 }
 
                 // Update details
@@ -156,7 +156,7 @@ namespace DalreZa.Core.Services
             await using var db = CreateDb();
             // Details are loaded with the inspection so pending and failed results can be uploaded
             // whole.
-            return await db.HistoryInspections.Include(e => e.Details).Where(e => e.UserId == userId && (e.SynchronizationStatus == SynchronizationStatus.Waiting || e.SynchronizationStatus == SynchronizationStatus.Error)).ToListAsync();
+            return await db.HistoryInspections.Include(e => e.Details).Where(e => e.UserId == userId && (e.SynchronizationStatus == SynchronizationStatus.New || e.SynchronizationStatus == SynchronizationStatus.Updated)).ToListAsync();
         }
 
         public async Task<IList<HistoryInspectionDetail>> GetHistoryDetails(Guid inspectionId, CancellationTokenSource tokenSource = null)

@@ -186,7 +186,7 @@ namespace DalreZa.Core.Services
 					{
 						switch (updatedInspection.SynchronizationStatus)
 						{
-							case SynchronizationStatus.NewInspection:
+							case SynchronizationStatus.New:
 								// The server assigns a new Id, so the local Id is kept to find and
 								// replace the local row.
 								var originalLocalId = updatedInspection.Id;
@@ -201,7 +201,7 @@ namespace DalreZa.Core.Services
 								if (newInspectionId != default)
 								{
 									updatedInspection.Id = newInspectionId;
-									updatedInspection.SynchronizationStatus = SynchronizationStatus.Completed;
+									updatedInspection.SynchronizationStatus = SynchronizationStatus.Synchronized;
 									updatedInspection.Details = await apiDataService.GetHistoryDetails(updatedInspection.Id);
 									await offlineDataService.ReplaceHistoryInspection(originalLocalId, updatedInspection);
 									await logger.LogInfo($"New Inspection Id {newInspectionId} created from local Inspection Id {originalLocalId}");
@@ -213,7 +213,7 @@ namespace DalreZa.Core.Services
 								}
 								break;
 							
-							case SynchronizationStatus.UpdateInspection:
+							case SynchronizationStatus.Updated:
 								var details = mapper.Map<System.Collections.Generic.IList<Contracts.Models.InspectionDetail>>(updatedInspection.Details);
 								var updateResult = await apiDataService.UpdateInspection(user.Id, updatedInspection.Id, updatedInspection.CheckListName, details);
 								// Any non-negative result counts as success; negative marks the
@@ -221,7 +221,7 @@ namespace DalreZa.Core.Services
 								if (updateResult >= 0)
 								{
 									dataChanged = true;
-									await offlineDataService.UpdateHistoryInspectionStatus(updatedInspection.Id, SynchronizationStatus.Completed);
+									await offlineDataService.UpdateHistoryInspectionStatus(updatedInspection.Id, SynchronizationStatus.Synchronized);
 									await logger.LogInfo($"Updated Inspection Id {updatedInspection.Id} synchronized");
 								}
 								else
@@ -260,7 +260,7 @@ namespace DalreZa.Core.Services
 							}
 
 							historyInspection.Details = await apiDataService.GetHistoryDetails(historyInspection.Id);
-							historyInspection.SynchronizationStatus = SynchronizationStatus.Completed;
+							historyInspection.SynchronizationStatus = SynchronizationStatus.Synchronized;
 							// Stored in local time, which assumes the server value is UTC or
 							// unspecified.
 							historyInspection.Created = historyInspection.Created.ToLocalTime();

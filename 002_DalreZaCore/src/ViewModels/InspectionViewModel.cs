@@ -292,9 +292,9 @@ namespace DalreZa.Core.ViewModels
         {
             // An unanswered item is compared as Yes. An untouched item in an edited inspection
             // therefore matches a stored Yes answer, and needToSave does not report it.
-            if (checkItemStatus == CheckItemStatus.Nothing)
+            if (checkItemStatus == CheckItemStatus.None)
             {
-                return Status.Yes.ToString();
+                return Status.Yellow.ToString();
             }
             else return checkItemStatus.ToString();
         }
@@ -572,7 +572,7 @@ namespace DalreZa.Core.ViewModels
         {
             // The card is visible while at least one item is answered No. A null list hides it.
             SWACardVisible = CheckItems != null
-                && CheckItems.Where(chi => chi.Status == CheckItemStatus.No).FirstOrDefault() != null;
+                && CheckItems.Where(chi => chi.Status == CheckItemStatus.Red).FirstOrDefault() != null;
             RaisePropertyChanged(() => SWACardVisible);
         }
 
@@ -614,7 +614,7 @@ namespace DalreZa.Core.ViewModels
             {
                 return new MvxCommand<CheckListItem>((item) =>
                 {
-                    if (item.Status == CheckItemStatus.No)
+                    if (item.Status == CheckItemStatus.Red)
                     {
                         InvokeOnMainThread(async () =>
                         {
@@ -622,7 +622,7 @@ namespace DalreZa.Core.ViewModels
                             {
                                 // Here when YES choosen in ConfirmDialog
 
-                                if (!CheckItems.Any(x => x.Status == CheckItemStatus.No && x.SortOrder != item.SortOrder))
+                                if (!CheckItems.Any(x => x.Status == CheckItemStatus.Red && x.SortOrder != item.SortOrder))
                                     ShowSWACardCommand.Execute(true);
 
                             }
@@ -633,7 +633,7 @@ namespace DalreZa.Core.ViewModels
                                 CheckListItem checkItem = CheckItems.Where(chi => chi.Id == item.Id).First();
                                 if (checkItem != null)
                                 {
-                                    checkItem.Status = CheckItemStatus.Nothing;
+                                    checkItem.Status = CheckItemStatus.None;
                                     updateSWACard();
                                     ResetQuestionStatus.Raise(true);
                                 }
