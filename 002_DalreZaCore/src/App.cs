@@ -25,6 +25,7 @@ namespace DalreZa.Core
         public override void Initialize()
         {
             base.Initialize();
+            AppCentreLogger.Start();
             // Registered first so services constructed below can resolve a logger.
             Mvx.IoCProvider.RegisterSingleton<ILogger>(new AppCentreLogger());
             // localization

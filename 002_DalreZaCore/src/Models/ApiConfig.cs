@@ -28,7 +28,7 @@ namespace DalreZa.Core.Models
 
 	public class ApiConfigProduction : ApiConfigBase
 	{
-		public override string Url => "https://inspections.example/api";
+		public override string Url => System.Environment.GetEnvironmentVariable("DALREZA_API_URL") ?? "https://inspections.example/api";
 		/// <summary>
 		/// Production has an empty label.
 		/// </summary>

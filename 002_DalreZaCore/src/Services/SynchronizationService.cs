@@ -103,8 +103,8 @@ namespace DalreZa.Core.Services
 		}
 
 		/// <summary>
-		/// async void because it is an event handler. The finally always re-arms the timer even if
-		/// a task throws, but an exception still escapes the handler.
+		/// async void because it is an event handler. An exception is logged, and the finally
+		/// always re-arms the timer.
 		/// </summary>
 		private async void TimerOnElapsed(object sender, System.Timers.ElapsedEventArgs e)
 		{
@@ -113,6 +113,10 @@ namespace DalreZa.Core.Services
 				var taskDatafiles = PullDatafilesIfNeeded();
 				var taskInspections = SynchronizeInspections();
 				await Task.WhenAll(taskDatafiles, taskInspections);
+			}
+			catch (Exception ex)
+			{
+				await logger.LogException(ex);
 			}
 			finally
 			{
