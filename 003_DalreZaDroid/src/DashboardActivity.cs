@@ -12,7 +12,6 @@ using Android.Widget;
 using MvvmCross;
 using MvvmCross.Binding.BindingContext;
 using DalreZa.Core;
-using DalreZa.Core.Strings;
 using DalreZa.Core.ViewModels;
 using MvvmCross.DroidX.RecyclerView;
 using MvvmCross.Plugin.Visibility;

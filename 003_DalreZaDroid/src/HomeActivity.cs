@@ -16,7 +16,6 @@ using DalreZa.Contracts.Services;
 using DalreZa.Core;
 using DalreZa.Core.Helpers;
 using DalreZa.Core.Services.Interfaces;
-using DalreZa.Core.Strings;
 using DalreZa.Core.ViewModels;
 using DalreZa.Droid.Services;
 

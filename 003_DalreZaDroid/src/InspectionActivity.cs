@@ -13,7 +13,6 @@ using MvvmCross.Binding.BindingContext;
 using MvvmCross.Platforms.Android.Binding.BindingContext;
 using DalreZa.Contracts.Models;
 using DalreZa.Core.Models;
-using Android.Graphics.Drawables;
 using Android.Graphics;
 using DalreZa.Droid.Utils;
 using DalreZa.Contracts;
@@ -22,7 +21,6 @@ using Android.Provider;
 using MvvmCross.Base;
 using DalreZa.Contracts.Interactions;
 using MvvmCross.ViewModels;
-using Android.Hardware.Biometrics;
 using DalreZa.Droid.Services;
 using MvvmCross.Plugin.Visibility;
 using MvvmCross.DroidX.RecyclerView;
@@ -35,6 +33,7 @@ namespace DalreZa.Droid
 
     {
         private SWARecyclerAdapter adapter;
+        private View _view;
         private IMvxInteraction<DalreZa.Core.Models.CheckListSelection> _mopInteraction;
         public IMvxInteraction<DalreZa.Core.Models.CheckListSelection> CheckItemInteraction
         {
@@ -72,6 +71,7 @@ namespace DalreZa.Droid
             swipe_refresh_layout_HomeFragment.Enabled = false;
 
             var recycler_view_check_items = FindViewById<MvxRecyclerView>(Resource.Id.recycler_view_check_items);
+            _view = recycler_view_check_items;
 
             var text_view_stop_button = FindViewById<TextView>(Resource.Id.text_view_stop_button);
             var image_view_swa_card = FindViewById<ImageView>(Resource.Id.image_view_swa_card);

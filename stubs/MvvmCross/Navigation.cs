@@ -36,18 +36,19 @@ namespace MvvmCross.Navigation
         /// Creates the view model and runs Prepare, Prepare(parameter) and Initialize, as a view
         /// started without navigation does too.
         /// </summary>
-        public static async Task<IMvxViewModel> Load(Type viewModelType, Action<IMvxViewModel> prepare)
+        public static IMvxViewModel Load(Type viewModelType, Action<IMvxViewModel> prepare, out Task initialized)
         {
             var viewModel = (IMvxViewModel)Mvx.IoCProvider.IoCConstruct(viewModelType);
             viewModel.Prepare();
             prepare?.Invoke(viewModel);
-            await viewModel.Initialize();
+            initialized = viewModel.Initialize();
             return viewModel;
         }
 
         private async Task<IMvxViewModel> Show(Type viewModelType, Action<IMvxViewModel> prepare)
         {
-            var viewModel = await Load(viewModelType, prepare);
+            var viewModel = Load(viewModelType, prepare, out var initialized);
+            await initialized;
             if (Presenter?.Show(viewModel) != true)
             {
                 viewModel.ViewCreated();
