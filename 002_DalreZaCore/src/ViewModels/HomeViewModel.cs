@@ -65,15 +65,16 @@ namespace DalreZa.Core.ViewModels
 		}
 
 		/// <summary>
-		/// async void: the lookup can finish after ViewCreated has already read userId, so a stored
-		/// user may be missed and the AD sign-in path taken instead.
+		/// Navigation awaits Initialize before the view is created, so ViewCreated reads the stored
+		/// user's id.
 		/// </summary>
-		public override async void Prepare()
+		public override async Task Initialize()
 		{
-			base.Prepare();
+			await base.Initialize();
 
 			var user = await this.settingsService.GetCurrentUser();
-			if (user != null)
+			// A user id given by Prepare(Guid), as from a login link, wins over the stored user.
+			if (user != null && this.userId == Guid.Empty)
 			{
 				this.userId = user.Id;
 			}
