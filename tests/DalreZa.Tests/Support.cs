@@ -194,7 +194,25 @@ namespace DalreZa.Tests
 
         public T Resolve<T>() where T : class => Mvx.IoCProvider.Resolve<T>();
 
-        public T Last<T>() => Shown.OfType<T>().Last();
+        public T Last<T>()
+        {
+            lock (Shown)
+            {
+                return Shown.OfType<T>().Last();
+            }
+        }
+
+        /// <summary>
+        /// Waits until the condition holds, thirty seconds at most.
+        /// </summary>
+        public static async Task Until(Func<bool> condition)
+        {
+            for (var i = 0; i < 300 && !condition(); i++)
+            {
+                await Task.Delay(100);
+            }
+            Assert.True(condition());
+        }
 
         public bool Show(IMvxViewModel viewModel)
         {
