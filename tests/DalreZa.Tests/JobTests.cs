@@ -92,7 +92,8 @@ namespace DalreZa.Tests
             await Api.Shared.PostInspection(Users.Lea, "Hot work");
             var phone = new Phone(Users.Lea);
 
-            var screen = phone.WaitFor("2. history_checklist");
+            phone.WaitFor("2. history_checklist");
+            var screen = phone.Do("wait 2");
             Assert.Contains("1. history_checklist \"Hot work\"", screen);
             Assert.Contains("2. history_checklist \"Working at height\"", screen);
             Assert.Contains("doCheckStatusButton TextView \"Check status\"", screen);
