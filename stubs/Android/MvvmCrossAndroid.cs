@@ -481,7 +481,7 @@ namespace MvvmCross.DroidX.RecyclerView
 
         public ICommand ItemClick { get; set; }
 
-        public MvxRecyclerAdapter Adapter
+        public new MvxRecyclerAdapter Adapter
         {
             get => (MvxRecyclerAdapter)GetAdapter();
             set
