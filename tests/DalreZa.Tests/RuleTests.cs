@@ -82,6 +82,23 @@ namespace DalreZa.Tests
         }
 
         [Fact]
+        public async Task ARefusedChecklistPullIsLoggedAndTheAppRunsOn()
+        {
+            var app = new Headless();
+            var user = await app.Resolve<IDataService>().GetUser(Users.Ana);
+            user.JwtToken = "stale";
+            await app.Resolve<ISettingsService>().SaveCurrentUser(user);
+            await app.Resolve<IConnectivityService>().RevalidateConnectivity();
+            var sync = app.Resolve<ISynchronizationService>();
+
+            sync.Enabled = true;
+            await Task.Delay(2000);
+            sync.Enabled = false;
+
+            Assert.Empty(await app.Resolve<IOfflineDataService>().GetCheckLists(user.Id.ToString()));
+        }
+
+        [Fact]
         public async Task OfflineDataReplacesItemsAndRefusesMissingInspections()
         {
             var app = new Headless();
