@@ -392,8 +392,6 @@ namespace Java.Net
         /// </summary>
         public InetSocketAddress(string hostname, int port)
         {
-            HostName = hostname;
-            Port = port;
             try
             {
                 Address = Dns.GetHostAddresses(hostname).FirstOrDefault();
@@ -404,13 +402,7 @@ namespace Java.Net
             }
         }
 
-        public string HostName { get; }
-
-        public int Port { get; }
-
-        public IPAddress Address { get; }
-
-        public bool IsUnresolved => Address == null;
+        internal IPAddress Address { get; }
     }
 }
 

@@ -156,13 +156,16 @@ namespace Android.Views
 
         public Animation Animation { get; set; }
 
-        internal Color? Background { get; private set; }
-
         internal Dictionary<string, string> Attributes { get; } = new Dictionary<string, string>();
 
         public event EventHandler Click;
 
-        public void SetBackgroundColor(Color color) => Background = color;
+        /// <summary>
+        /// The device prints no colours.
+        /// </summary>
+        public void SetBackgroundColor(Color color)
+        {
+        }
 
         public bool PerformHapticFeedback(FeedbackConstants feedbackConstant, FeedbackFlags flags) => true;
 
@@ -295,10 +298,6 @@ namespace AndroidX.RecyclerView.Widget
         public virtual void SetAdapter(Adapter value)
         {
             adapter = value;
-            if (adapter != null)
-            {
-                adapter.Owner = this;
-            }
             Rebuild();
         }
 
@@ -325,15 +324,11 @@ namespace AndroidX.RecyclerView.Widget
 
         public abstract class Adapter
         {
-            internal RecyclerView Owner { get; set; }
-
             public abstract int ItemCount { get; }
 
             public abstract ViewHolder OnCreateViewHolder(ViewGroup parent, int viewType);
 
             public abstract void OnBindViewHolder(ViewHolder holder, int position);
-
-            public void NotifyDataSetChanged() => DeviceLoop.RunOnUiThread(() => Owner?.Rebuild());
         }
 
         public abstract class ViewHolder

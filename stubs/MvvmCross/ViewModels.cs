@@ -35,11 +35,8 @@ namespace MvvmCross.ViewModels
     {
         protected MvxAppStart(IMvxApplication application, IMvxNavigationService navigationService)
         {
-            Application = application;
             NavigationService = navigationService;
         }
-
-        protected IMvxApplication Application { get; }
 
         protected IMvxNavigationService NavigationService { get; }
 
