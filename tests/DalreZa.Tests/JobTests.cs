@@ -188,6 +188,7 @@ namespace DalreZa.Tests
             phone.Do("item 1");
             phone.Do("tap button_green 2");
             Assert.Contains("1. history_checklist \"Hot work\"", phone.Do("tap text_view_stop_button"));
+            phone.WaitFor("history_not_synchronized");
             phone.WaitFor("history_not_synchronized", false);
             var details = await Api.Shared.Send(Users.Lea, HttpMethod.Get, $"inspections/{id}/details");
             Assert.Equal(new[] { "Green", "Green" }, details.OrderBy(d => (int)d["SortOrder"]).Select(d => (string)d["Answer"]));
