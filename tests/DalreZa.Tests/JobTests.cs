@@ -40,16 +40,15 @@ namespace DalreZa.Tests
         [Fact]
         public void Job2_CancelledSignInUnknownUserOrOfflineLeaveHome()
         {
-            Assert.Contains("authenticating TextView \"Authenticating using AD...\"", new Phone(null).Screen);
+            new Phone(null).WaitFor("authenticating TextView \"Authenticating using AD...\"\n");
 
             var unknown = new Phone("nobody@example.com");
-            Assert.Contains("== HomeActivity ==", unknown.Screen);
-            Assert.Contains("authenticating TextView \"Authenticating using AD...\" (gone)", unknown.Screen);
+            Assert.Contains("== HomeActivity ==", unknown.WaitFor("authenticating TextView \"Authenticating using AD...\" (gone)"));
 
             Environment.SetEnvironmentVariable("DALREZA_API_URL", "http://127.0.0.1:9/api");
             try
             {
-                Assert.Contains("authenticating TextView \"No internet connection\"", new Phone(Users.Ana).Screen);
+                new Phone(Users.Ana).WaitFor("authenticating TextView \"No internet connection\"");
             }
             finally
             {
@@ -66,8 +65,7 @@ namespace DalreZa.Tests
 
             var phone = new Phone(null, first.Data);
 
-            Assert.Contains("== DashboardActivity ==", phone.Screen);
-            Assert.Contains("doCheckStatusButton TextView \"Do your first check\"", phone.Screen);
+            Assert.Contains("doCheckStatusButton TextView \"Do your first check\"", phone.WaitFor("== DashboardActivity =="));
             Assert.DoesNotContain("AAD.SignIn", phone.Output);
         }
 
@@ -76,11 +74,17 @@ namespace DalreZa.Tests
         {
             var phone = new Phone(Users.Ana);
             phone.WaitFor("== DashboardActivity ==");
+            phone.WaitForCheckLists();
 
             phone.Do($"open dalreza://login?userId={Users.MarcoId}");
 
+            var preferences = string.Empty;
+            for (var i = 0; i < 30 && !preferences.Contains(Users.Marco); i++)
+            {
+                preferences = File.ReadAllText(Path.Combine(phone.Data, "shared_prefs.json"));
+                phone.Do("wait 1");
+            }
             phone.WaitFor("== DashboardActivity ==");
-            var preferences = File.ReadAllText(Path.Combine(phone.Data, "shared_prefs.json"));
             Assert.Contains(Users.Marco, preferences);
             Assert.DoesNotContain(Users.Ana, preferences);
         }
@@ -99,8 +103,8 @@ namespace DalreZa.Tests
             Assert.Contains("doCheckStatusButton TextView \"Check status\"", screen);
             Assert.Contains("historyImage ImageView (gone)", screen);
 
-            Assert.Contains("historyImage ImageView\n", phone.Do("network off"));
-            Assert.Contains("historyImage ImageView (gone)", phone.Do("network on"));
+            phone.Expect("network off", "historyImage ImageView\n");
+            phone.Expect("network on", "historyImage ImageView (gone)");
             Assert.Contains("[device] the app is closed", phone.Do("back"));
         }
 
@@ -125,16 +129,16 @@ namespace DalreZa.Tests
             phone.WaitFor("== DashboardActivity ==");
             phone.WaitForCheckLists();
 
-            Assert.Contains("2. Hot work", phone.Do("tap doCheckStatus"));
-            Assert.Contains("text_view_check_list_header TextView \"Working at height\"", phone.Do("choose 1"));
-            Assert.Contains("check_item_answer \"Green\"", phone.Do("tap button_green 1"));
-            Assert.Contains("right_column TextView \"CONFIRM\"", phone.Do("tap button_red 2"));
-            Assert.Contains("STOP UNSAFE WORK", phone.Do("tap right_column"));
-            Assert.Contains("text_view_supervisor_number TextView \"+1 555 0101\"", phone.Do("tap text_view_cant_stop"));
+            phone.Expect("tap doCheckStatus", "2. Hot work");
+            phone.Expect("choose 1", "text_view_check_list_header TextView \"Working at height\"");
+            phone.Expect("tap button_green 1", "check_item_answer \"Green\"");
+            phone.Expect("tap button_red 2", "right_column TextView \"CONFIRM\"");
+            phone.Expect("tap right_column", "STOP UNSAFE WORK");
+            phone.Expect("tap text_view_cant_stop", "text_view_supervisor_number TextView \"+1 555 0101\"");
             Assert.Contains("[phone] dialling +1 555 0101", phone.Do("tap image_view_supervisor_call"));
-            Assert.Contains("image_view_swa_card ImageView\n", phone.Do("back"));
-            Assert.Contains("Stop the work now", phone.Do("tap text_view_stop_button"));
-            Assert.Contains("history_not_synchronized", phone.Do("tap text_view_done_ok"));
+            phone.Expect("back", "image_view_swa_card ImageView\n");
+            phone.Expect("tap text_view_stop_button", "Stop the work now");
+            phone.Expect("tap text_view_done_ok", "history_not_synchronized");
 
             phone.WaitFor("history_not_synchronized", false);
             var history = await Api.Shared.Send(Users.Ana, HttpMethod.Get, "users/{id}/inspections");
@@ -147,16 +151,16 @@ namespace DalreZa.Tests
             var phone = new Phone(Users.Ana);
             phone.WaitFor("== DashboardActivity ==");
             phone.WaitForCheckLists();
-            phone.Do("tap doCheckStatus");
-            phone.Do("choose 2");
-            phone.Do("tap text_view_stop_button");
-            phone.Do("tap text_view_done_ok");
+            phone.Expect("tap doCheckStatus", "2. Hot work");
+            phone.Expect("choose 2", "text_view_check_list_header TextView \"Hot work\"");
+            phone.Expect("tap text_view_stop_button", "text_view_done_ok");
+            phone.Expect("tap text_view_done_ok", "== DashboardActivity ==");
 
-            Assert.Contains("text_view_check_list_header TextView \"Hot work\"", phone.Do("tap doCheckStatus"));
+            phone.Expect("tap doCheckStatus", "text_view_check_list_header TextView \"Hot work\"");
             phone.Query("DalreZa.db", "drop table HistoryInspectionDetails");
-            Assert.Contains("custom_dialog_text TextView \"The inspection could not be saved.\"", phone.Do("tap text_view_stop_button"));
-            Assert.Contains("custom_dialog_ok TextView \"Try again\"", phone.Do("tap custom_dialog_ok"));
-            Assert.Contains("== DashboardActivity ==", phone.Do("tap custom_dialog_cancel"));
+            phone.Expect("tap text_view_stop_button", "custom_dialog_text TextView \"The inspection could not be saved.\"");
+            phone.Expect("tap custom_dialog_ok", "custom_dialog_ok TextView \"Try again\"");
+            phone.Expect("tap custom_dialog_cancel", "== DashboardActivity ==");
         }
 
         [Fact]
@@ -165,13 +169,13 @@ namespace DalreZa.Tests
             var phone = new Phone(Users.Marco);
             phone.WaitFor("== DashboardActivity ==");
             phone.WaitForCheckLists();
-            phone.Do("tap doCheckStatus");
-            phone.Do("choose 1");
-            phone.Do("tap button_red 1");
-            phone.Do("tap right_column");
-            phone.Do("tap text_view_cant_stop");
+            phone.Expect("tap doCheckStatus", "2. Hot work");
+            phone.Expect("choose 1", "button_red");
+            phone.Expect("tap button_red 1", "right_column");
+            phone.Expect("tap right_column", "text_view_cant_stop");
+            phone.Expect("tap text_view_cant_stop", "image_view_supervisor_call");
 
-            Assert.Contains("text_view_oi_title TextView \"No supervisor number is available.\"", phone.Do("tap image_view_supervisor_call"));
+            phone.Expect("tap image_view_supervisor_call", "text_view_oi_title TextView \"No supervisor number is available.\"");
             Assert.Contains("[phone] the contacts picker opens", phone.Do("tap text_view_oi_yes"));
         }
 
@@ -182,12 +186,12 @@ namespace DalreZa.Tests
             var phone = new Phone(Users.Lea);
             phone.WaitFor("1. history_checklist \"Hot work\"");
 
-            Assert.Contains("1. check_item_name \"Permit signed\" | check_item_answer \"Green\"", phone.Do("item 1"));
-            Assert.DoesNotContain("history_not_synchronized", phone.Do("tap text_view_stop_button"));
+            phone.Expect("item 1", "1. check_item_name \"Permit signed\" | check_item_answer \"Green\"");
+            Assert.DoesNotContain("history_not_synchronized", phone.Expect("tap text_view_stop_button", "== DashboardActivity =="));
 
-            phone.Do("item 1");
-            phone.Do("tap button_green 2");
-            Assert.Contains("1. history_checklist \"Hot work\"", phone.Do("tap text_view_stop_button"));
+            phone.Expect("item 1", "button_green");
+            phone.Expect("tap button_green 2", "2. check_item_name \"Fire watch present\" | check_item_answer \"Green\"");
+            phone.Expect("tap text_view_stop_button", "1. history_checklist \"Hot work\"");
             phone.WaitFor("history_not_synchronized");
             phone.WaitFor("history_not_synchronized", false);
             var details = await Api.Shared.Send(Users.Lea, HttpMethod.Get, $"inspections/{id}/details");
@@ -207,9 +211,9 @@ namespace DalreZa.Tests
 
             using (var restarted = new Api(seedFile))
             {
-                phone.Do("tap doCheckStatus");
-                phone.Do("choose 1");
-                phone.Do("tap text_view_stop_button");
+                phone.Expect("tap doCheckStatus", "2. Hot work");
+                phone.Expect("choose 1", "button_red");
+                phone.Expect("tap text_view_stop_button", "text_view_done_ok");
                 phone.Do("tap text_view_done_ok");
 
                 phone.WaitFor("== HomeActivity ==");

@@ -134,6 +134,15 @@ namespace DalreZa.Tests
         }
 
         /// <summary>
+        /// Sends a command, then waits until the screen shows the text; returns the screen.
+        /// </summary>
+        public string Expect(string command, string text)
+        {
+            Do(command);
+            return WaitFor(text);
+        }
+
+        /// <summary>
         /// Waits until the screen shows the text (or no longer shows it); returns the screen.
         /// </summary>
         public string WaitFor(string text, bool shown = true)
