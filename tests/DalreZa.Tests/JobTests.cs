@@ -73,7 +73,6 @@ namespace DalreZa.Tests
         public void Job4_LoginLinkReplacesTheStoredUser()
         {
             var phone = new Phone(Users.Ana);
-            phone.WaitFor("== DashboardActivity ==");
             phone.WaitForCheckLists();
 
             phone.Do($"open dalreza://login?userId={Users.MarcoId}");
@@ -112,7 +111,6 @@ namespace DalreZa.Tests
         public async Task Job6_SynchronizationPullsCheckListsAndHistory()
         {
             var phone = new Phone(Users.Ana);
-            phone.WaitFor("== DashboardActivity ==");
             phone.WaitForCheckLists();
             Assert.Equal(2, phone.Query("DalreZa.db", "select count(*) from CheckLists"));
 
@@ -126,11 +124,9 @@ namespace DalreZa.Tests
         public async Task Job7_NewInspectionWithARedAnswerIsSavedAndUploaded()
         {
             var phone = new Phone(Users.Ana);
-            phone.WaitFor("== DashboardActivity ==");
             phone.WaitForCheckLists();
 
-            phone.Expect("tap doCheckStatus", "2. Hot work");
-            phone.Expect("choose 1", "text_view_check_list_header TextView \"Working at height\"");
+            Assert.Contains("text_view_check_list_header TextView \"Working at height\"", phone.StartInspection(1));
             phone.Expect("tap button_green 1", "check_item_answer \"Green\"");
             phone.Expect("tap button_red 2", "right_column TextView \"CONFIRM\"");
             phone.Expect("tap right_column", "STOP UNSAFE WORK");
@@ -149,10 +145,8 @@ namespace DalreZa.Tests
         public void Job7_ChecklistIsRememberedAndAFailedSaveOffersTryAgainOrHome()
         {
             var phone = new Phone(Users.Ana);
-            phone.WaitFor("== DashboardActivity ==");
             phone.WaitForCheckLists();
-            phone.Expect("tap doCheckStatus", "2. Hot work");
-            phone.Expect("choose 2", "text_view_check_list_header TextView \"Hot work\"");
+            Assert.Contains("text_view_check_list_header TextView \"Hot work\"", phone.StartInspection(2));
             phone.Expect("tap text_view_stop_button", "text_view_done_ok");
             phone.Expect("tap text_view_done_ok", "== DashboardActivity ==");
 
@@ -167,10 +161,8 @@ namespace DalreZa.Tests
         public void Job7_MissingNumberOffersThePhoneBook()
         {
             var phone = new Phone(Users.Marco);
-            phone.WaitFor("== DashboardActivity ==");
             phone.WaitForCheckLists();
-            phone.Expect("tap doCheckStatus", "2. Hot work");
-            phone.Expect("choose 1", "button_red");
+            phone.StartInspection(1);
             phone.Expect("tap button_red 1", "right_column");
             phone.Expect("tap right_column", "text_view_cant_stop");
             phone.Expect("tap text_view_cant_stop", "image_view_supervisor_call");
@@ -202,7 +194,6 @@ namespace DalreZa.Tests
         public void Job10_ARefusedRequestSendsTheScreenHome()
         {
             var phone = new Phone(Users.Ana);
-            phone.WaitFor("== DashboardActivity ==");
             phone.WaitForCheckLists();
             var seed = JObject.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "seed.json")));
             seed["users"].First(u => (string)u["email"] == Users.Ana).Remove();
@@ -211,8 +202,7 @@ namespace DalreZa.Tests
 
             using (var restarted = new Api(seedFile))
             {
-                phone.Expect("tap doCheckStatus", "2. Hot work");
-                phone.Expect("choose 1", "button_red");
+                phone.StartInspection(1);
                 phone.Expect("tap text_view_stop_button", "text_view_done_ok");
                 phone.Do("tap text_view_done_ok");
 

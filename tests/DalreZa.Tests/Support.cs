@@ -155,6 +155,16 @@ namespace DalreZa.Tests
             return Screen;
         }
 
+        /// <summary>
+        /// From the dashboard, a new inspection on the checklist chosen in the picker; returns the
+        /// screen.
+        /// </summary>
+        public string StartInspection(int checkList)
+        {
+            Expect("tap doCheckStatus", "2. Hot work");
+            return Expect($"choose {checkList}", "button_red");
+        }
+
         public long Query(string database, string sql)
         {
             using var connection = new SqliteConnection($"Data Source={Path.Combine(Data, database)};Pooling=False");
@@ -165,10 +175,11 @@ namespace DalreZa.Tests
         }
 
         /// <summary>
-        /// Waits until synchronization has brought the checklists.
+        /// Waits for the dashboard, then until synchronization has brought the checklists.
         /// </summary>
         public void WaitForCheckLists()
         {
+            WaitFor("== DashboardActivity ==");
             for (var i = 0; i < 30 && Query("DalreZa.db", "select count(*) from CheckListItems") < 5; i++)
             {
                 Thread.Sleep(500);
