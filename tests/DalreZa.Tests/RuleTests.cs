@@ -2,6 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
 using System.Threading.Tasks;
 using AutoMapper;
 using DalreZa.Contracts.Models;
@@ -46,6 +49,10 @@ namespace DalreZa.Tests
             var saved = (await offline.GetHistory(user.Id)).Single();
             Assert.True(saved.SWA);
             Assert.Equal(SynchronizationStatus.New, saved.SynchronizationStatus);
+
+            var green = (await offline.GetHistoryDetails(saved.Id)).Select(d => new InspectionDetail { Id = d.Id, Text = d.CheckListItemName, Status = Status.Green }).ToList();
+            await offline.UpdateInspection(user.Id, saved.Id, "Hot work", green);
+            Assert.False((await offline.GetHistory(user.Id)).Single().SWA);
         }
 
         [Fact]
@@ -96,6 +103,64 @@ namespace DalreZa.Tests
             sync.Enabled = false;
 
             Assert.Empty(await app.Resolve<IOfflineDataService>().GetCheckLists(user.Id.ToString()));
+        }
+
+        [Fact]
+        public async Task ASynchronizationPassRunsAloneAndADisabledServiceStaysStopped()
+        {
+            var app = new Headless();
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var held = new List<TcpClient>();
+            int Held()
+            {
+                lock (held)
+                {
+                    return held.Count;
+                }
+            }
+            _ = Task.Run(async () =>
+            {
+                while (true)
+                {
+                    var client = await listener.AcceptTcpClientAsync();
+                    lock (held)
+                    {
+                        held.Add(client);
+                    }
+                }
+            });
+            Mvx.IoCProvider.RegisterSingleton<IApiConfig>(new SilentApiConfig { Url = $"http://{listener.LocalEndpoint}/api" });
+            await app.Resolve<ISettingsService>().SaveCurrentUser(new UserProfile { Id = Guid.NewGuid(), JwtToken = "token" });
+            Assert.True(await app.Resolve<IConnectivityService>().RevalidateConnectivity());
+            var sync = app.Resolve<ISynchronizationService>();
+
+            sync.Enabled = true;
+            // The connectivity check, then the pass's two requests, which stay unanswered.
+            await Headless.Until(() => Held() == 3);
+            sync.Enabled = false;
+            sync.Enabled = true;
+            await Task.Delay(1000);
+            Assert.Equal(3, Held());
+
+            sync.Enabled = false;
+            lock (held)
+            {
+                held.ForEach(c => c.GetStream().Write(Encoding.ASCII.GetBytes("HTTP/1.1 500 Internal Server Error\r\nContent-Length: 0\r\nConnection: close\r\n\r\n")));
+            }
+            await Task.Delay(11000);
+            Assert.Equal(3, Held());
+            listener.Stop();
+        }
+
+        /// <summary>
+        /// An API whose requests are held unanswered.
+        /// </summary>
+        private sealed class SilentApiConfig : IApiConfig
+        {
+            public string Url { get; set; }
+
+            public string Environment => "";
         }
 
         [Fact]

@@ -104,13 +104,13 @@ namespace DalreZa.Core.Services
 
                 inspection.CheckListName = checkListName;
                 inspection.LocationName = profile.LocationText;
-                // Only inspections already past Waiting are moved to Error and get their SWA flag
-                // recomputed, so GetUpdatedInspections picks them up again for upload. An
-                // inspection still Waiting keeps its status and its SWA value from creation.
+                // Only inspections already past New are moved to Updated, so GetUpdatedInspections
+                // picks them up again for upload; an inspection still New keeps its status. The SWA
+                // flag always follows the new answers.
+                inspection.SWA = inspectionDetails.Any(e => e.Status == Status.Red);
                 if(inspection.SynchronizationStatus != SynchronizationStatus.New)
                 {
                     inspection.SynchronizationStatus = SynchronizationStatus.Updated;
-                    inspection.SWA = inspectionDetails.Any(e => e.Status == Status.Red);
                 }
 
                 // Update details

@@ -23,6 +23,7 @@ namespace DalreZa.Core.Services
 		private readonly ISettingsService settingsService;
 		private readonly IMapper mapper;
 		private bool enabled;
+		private volatile bool passRunning;
 
 		public event InspectionHistoryDataChangedEventHandler InspectionHistoryDataChanged;
 		public event NewInspectionHistoryLoadedEventHandler NewInspectionHistoryLoaded;
@@ -104,10 +105,11 @@ namespace DalreZa.Core.Services
 
 		/// <summary>
 		/// async void because it is an event handler. An exception is logged, and the finally
-		/// always re-arms the timer.
+		/// re-arms the timer while the service is enabled and online.
 		/// </summary>
 		private async void TimerOnElapsed(object sender, System.Timers.ElapsedEventArgs e)
 		{
+			passRunning = true;
 			try
 			{
 				var taskDatafiles = PullDatafilesIfNeeded();
@@ -121,9 +123,14 @@ namespace DalreZa.Core.Services
 			finally
 			{
 				// After the first tick every pass runs 10 seconds after the previous one ends; the
-				// hourly and daily schedules are enforced by the timestamps, not the interval.
-				timer.Interval = 10000;
-				timer.Start();
+				// hourly and daily schedules are enforced by the timestamps, not the interval. Setting
+				// the interval arms the timer too, so it is set only while enabled and online.
+				passRunning = false;
+				if (enabled && connectivityService.IsOnline)
+				{
+					timer.Interval = 10000;
+					timer.Start();
+				}
 			}
 		}
 
@@ -306,11 +313,11 @@ namespace DalreZa.Core.Services
 		
 		/// <summary>
 		/// Start and Stop are idempotent; they only log when the timer is already in the requested
-		/// state.
+		/// state. While a pass runs, Start leaves the timer to that pass's finally.
 		/// </summary>
 		private void Start()
 		{
-			if (!timer.Enabled)
+			if (!timer.Enabled && !passRunning)
 			{
 				timer.Start();
 				logger.LogInfo("Synchronization service timer started");
