@@ -45,10 +45,21 @@ namespace Xamarin.Essentials
         /// </summary>
         public static TextWriter Output { get; set; } = Console.Out;
 
+        /// <summary>
+        /// A blank number is refused, as on a phone.
+        /// </summary>
         public static void Open(string number)
         {
+            if (string.IsNullOrWhiteSpace(number))
+            {
+                throw new ArgumentNullException(nameof(number));
+            }
             Output.WriteLine($"[phone] dialling {number}");
         }
+    }
+
+    public class FeatureNotSupportedException : NotSupportedException
+    {
     }
 
     public enum NetworkAccess

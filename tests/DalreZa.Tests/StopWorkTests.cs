@@ -21,7 +21,7 @@ namespace DalreZa.Tests
         public async Task Job9_StopCardContactAndConfirmThroughNavigation()
         {
             var app = new Headless();
-            await app.Resolve<ISettingsService>().SaveCurrentUser(new UserProfile { Id = Guid.NewGuid(), SupervisorPhoneNo = "+1 555 0101", Settings = new Settings { HotLineNo = "+1 555 0199", GlobalVpNo = "" } });
+            await app.Resolve<ISettingsService>().SaveCurrentUser(new UserProfile { Id = Guid.NewGuid(), SupervisorPhoneNo = "+1 555 0101", Settings = new Settings { HotLineNo = "+1 555 0199", GlobalVpNo = " " } });
             var navigation = app.Resolve<IMvxNavigationService>();
             var dialled = new StringWriter();
             PhoneDialer.Output = dialled;

@@ -750,21 +750,25 @@ namespace DalreZa.Core.ViewModels
 
         private void DialIfExists(string number, string text)
         {
-            // An empty or missing number shows an information message instead of opening the
-            // dialer.
-            if (!string.IsNullOrEmpty(number))
+            // An empty, blank or missing number, or a device that cannot place calls, shows an
+            // information message instead of opening the dialer.
+            if (!string.IsNullOrWhiteSpace(number))
             {
-                PhoneDialer.Open(number);
-            }
-            else
-            {
-                PhoneNotFoundInteraction.Raise(new InformationQuestion
+                try
                 {
-                    Question = text,
-                    Title = GetTranslation(GetType().Name, "PhoneNotAvailableTitle"),
-                    ConfirmText = GetTranslation("General", "OK"),
-                });
+                    PhoneDialer.Open(number);
+                    return;
+                }
+                catch (FeatureNotSupportedException)
+                {
+                }
             }
+            PhoneNotFoundInteraction.Raise(new InformationQuestion
+            {
+                Question = text,
+                Title = GetTranslation(GetType().Name, "PhoneNotAvailableTitle"),
+                ConfirmText = GetTranslation("General", "OK"),
+            });
         }
 
         #endregion

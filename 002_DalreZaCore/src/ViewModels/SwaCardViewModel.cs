@@ -150,6 +150,8 @@ namespace DalreZa.Core.ViewModels
         {
             // The callback runs on a thread-pool thread, not the UI thread; ShowSWAHint raises its
             // change notification from there.
+            // A timer left from an earlier appearance is stopped, so only the new one runs.
+            swaHintTimer?.Dispose();
             swaHintTimer = new System.Threading.Timer((x) =>
             {
                 // The period is 1000 ms, so the callback can run again each second until Dispose
@@ -217,23 +219,27 @@ namespace DalreZa.Core.ViewModels
 
         private void dialIfExists(string number, string text)
         {
-            // Null and empty both count as "no number"; a number of only spaces still goes to the
-            // dialer.
-            if (!string.IsNullOrEmpty(number))
+            // Null, empty and blank numbers count as "no number", and so does a device that cannot
+            // place calls.
+            if (!string.IsNullOrWhiteSpace(number))
             {
-                PhoneDialer.Open(number);
-            }
-            else
-            {
-                // The view subscribes to this interaction to show the notice; the title and OK
-                // text are looked up per call.
-                PhoneNotFoundInteraction.Raise(new InformationQuestion
+                try
                 {
-                    Question = text,
-                    Title = GetTranslation(GetType().Name, "PhoneNotAvailableTitle"),
-                    ConfirmText = GetTranslation("General", "OK")
-                });
+                    PhoneDialer.Open(number);
+                    return;
+                }
+                catch (FeatureNotSupportedException)
+                {
+                }
             }
+            // The view subscribes to this interaction to show the notice; the title and OK
+            // text are looked up per call.
+            PhoneNotFoundInteraction.Raise(new InformationQuestion
+            {
+                Question = text,
+                Title = GetTranslation(GetType().Name, "PhoneNotAvailableTitle"),
+                ConfirmText = GetTranslation("General", "OK")
+            });
         }
     }
 }

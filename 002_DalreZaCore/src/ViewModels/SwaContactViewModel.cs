@@ -126,6 +126,8 @@ namespace DalreZa.Core.ViewModels
         {
             // This runs on a thread-pool thread; with a 1000 ms period it can fire again before
             // Dispose stops it.
+            // A timer left from an earlier appearance is stopped, so only the new one runs.
+            swaHintTimer?.Dispose();
             swaHintTimer = new System.Threading.Timer((x) =>
             {
                 ShowSWAHint = false;
@@ -186,20 +188,25 @@ namespace DalreZa.Core.ViewModels
         private void dialIfExists(string number, string text)
         {
           
-            // Null or empty numbers raise the notice instead of opening the dialer.
-            if (!string.IsNullOrEmpty(number))
+            // Null, empty or blank numbers, or a device that cannot place calls, raise the notice
+            // instead of opening the dialer.
+            if (!string.IsNullOrWhiteSpace(number))
             {
-                PhoneDialer.Open(number);
-            }
-            else
-            {
-                PhoneNotFoundInteraction.Raise(new InformationQuestion
+                try
                 {
-                    Question = text, 
-                    Title = GetTranslation(GetType().Name, "PhoneNotAvailableTitle"),
-                    ConfirmText = GetTranslation("General", "OK")
-                });
+                    PhoneDialer.Open(number);
+                    return;
+                }
+                catch (FeatureNotSupportedException)
+                {
+                }
             }
+            PhoneNotFoundInteraction.Raise(new InformationQuestion
+            {
+                Question = text, 
+                Title = GetTranslation(GetType().Name, "PhoneNotAvailableTitle"),
+                ConfirmText = GetTranslation("General", "OK")
+            });
         }
 
     }
