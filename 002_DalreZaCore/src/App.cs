@@ -54,9 +54,8 @@ namespace DalreZa.Core
             using (var context = new MobileDbContext())
             {
                 context.Database.EnsureCreated();
-                // The returned task is not awaited, so migration runs on after the context is
-                // disposed.
-                context.Database.MigrateAsync();
+                // Migration finishes before the context is disposed.
+                context.Database.Migrate();
             }
 
             // mapping

@@ -159,9 +159,10 @@ namespace DalreZa.Core.Services
 		/// </summary>
 		private async void Log(LogLevel level, string message, bool containsPii = false)
 		{
-			// Error-level MSAL messages are dropped; all other levels go to analytics.
+			// Error-level MSAL messages go to analytics as Error events, all other levels as Info.
 			if (level == LogLevel.Error)
 			{
+				await logger.LogInfo("Error", message);
 			}
 			else
 			{
@@ -174,6 +175,7 @@ namespace DalreZa.Core.Services
             await logger.LogInfo("AAD.SignOut called");
 
             IPublicClientApplication app = PublicClientApplicationBuilder.Create(ClientId)
+				.WithIosKeychainSecurityGroup("com.pelsara.xamarin.oi.checkstatus")
 				.WithLogging(Log, LogLevel.Info, true)
 				.Build();
 

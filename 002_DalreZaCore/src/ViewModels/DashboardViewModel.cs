@@ -56,15 +56,15 @@ namespace DalreZa.Core.ViewModels
 
         
         /// <summary>
-        /// isNew replaces the first entry, which the descending order makes the newest; otherwise
-        /// the item is appended at the end. Replacing on an empty list throws.
+        /// isNew replaces the first entry, which the descending order makes the newest; otherwise,
+        /// or when the list is still empty, the item is appended at the end.
         /// </summary>
         private void NewInspectionHistoryLoaded(object sender, HistoryInspection inspection, bool isNew = false)
         {
             // A copy is assigned so History's setter runs and raises NoHistory and the button
             // text.
             var list = this.history.ToList();
-            if(!isNew)
+            if(!isNew || list.Count == 0)
                 list.Add(inspection);
             else
                 list[0] = inspection;

@@ -147,8 +147,8 @@ namespace DalreZa.Core.ViewModels
 			if (user == null)
 			{
 				AuthenticatingTextVisible = false;
-				// user is always null here, so the log message holds no email.
-				await logger.LogInfo("User " + user?.Email + " not found");
+				// Names the email signed in with, or the id from the login link, that was looked up.
+				await logger.LogInfo("User " + (userId == Guid.Empty ? azureAdAuthenticationService.UserEmailAdd : userId.ToString()) + " not found");
 				return;
 			}
 
