@@ -46,7 +46,7 @@ namespace DalreZa.Droid
             RunOnUiThread(() =>
             {
                 var q = eventArgs.Value;
-                AndroidDialogService.PresentOKAlert(q.Title, q.Question, "OK", this, q.ClickCallback);
+                AndroidDialogService.PresentOKAlert(q.Title, q.Question, q.ConfirmText, this, q.ClickCallback);
             });
         }
     }

@@ -40,6 +40,8 @@ namespace DalreZa.Droid
                        settingsService.DeleteCurrentUser();
                        ViewModel.Prepare(activationId);
                        ViewModel.LoadUserDetails();
+                       // The link is handled once: OnResume finds it gone.
+                       Intent.SetData(null);
                     }
                 }
         }

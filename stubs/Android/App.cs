@@ -149,7 +149,13 @@ namespace Android.Content
 
         public string Action { get; }
 
-        public Android.Net.Uri Data { get; }
+        public Android.Net.Uri Data { get; private set; }
+
+        public Intent SetData(Android.Net.Uri data)
+        {
+            Data = data;
+            return this;
+        }
 
         internal Type ActivityType { get; set; }
 
@@ -394,7 +400,8 @@ namespace Java.Net
         {
             try
             {
-                Address = Dns.GetHostAddresses(hostname).FirstOrDefault();
+                var address = Dns.GetHostAddresses(hostname).FirstOrDefault();
+                Address = address == null ? null : new InetAddress(address.ToString());
             }
             catch (Exception)
             {
@@ -402,7 +409,23 @@ namespace Java.Net
             }
         }
 
-        internal IPAddress Address { get; }
+        /// <summary>
+        /// Null while the host is unresolved.
+        /// </summary>
+        public InetAddress Address { get; }
+    }
+
+    public class InetAddress
+    {
+        internal InetAddress(string hostAddress)
+        {
+            HostAddress = hostAddress;
+        }
+
+        /// <summary>
+        /// The address as text, such as 127.0.0.1.
+        /// </summary>
+        public string HostAddress { get; }
     }
 }
 

@@ -44,8 +44,6 @@ namespace Android.App
         });
 
         public void Dismiss() => DeviceLoop.RunOnUiThread(() => Owner.Dialogs.Remove(this));
-
-        public void Hide() => Dismiss();
     }
 
     public class AlertDialog : Dialog

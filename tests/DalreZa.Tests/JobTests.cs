@@ -1,7 +1,9 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Net.Http;
+using System.Net.Sockets;
 using System.Threading.Tasks;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -46,8 +48,14 @@ namespace DalreZa.Tests
             Assert.Contains("== HomeActivity ==", unknown.WaitFor("authenticating TextView \"Authenticating using AD...\" (gone)"));
 
             Environment.SetEnvironmentVariable("DALREZA_API_URL", "http://127.0.0.1:9/api");
+            using var silent = new TcpListener(IPAddress.Loopback, 0);
+            silent.Start(0);
+            using var queued = new TcpClient();
+            queued.Connect((IPEndPoint)silent.LocalEndpoint);
             try
             {
+                new Phone(Users.Ana).WaitFor("authenticating TextView \"No internet connection\"");
+                Environment.SetEnvironmentVariable("DALREZA_API_URL", $"http://{silent.LocalEndpoint}/api");
                 new Phone(Users.Ana).WaitFor("authenticating TextView \"No internet connection\"");
             }
             finally

@@ -45,7 +45,7 @@ namespace DalreZa.Droid.Services
         /// </summary>
         public static AlertDialog PresentActionSheetInputAlert(string title, string text, Activity activity, IList<KeyValuePair<string, string>> options, Action<KeyValuePair<string, string>> callback)
         {
-            // Declared before the click handler so the lambda can capture it and hide the dialog
+            // Declared before the click handler so the lambda can capture it and dismiss the dialog
             // once it is assigned below.
             AlertDialog alert = null;
             AlertDialog.Builder builder = new AlertDialog.Builder(activity);
@@ -59,7 +59,7 @@ namespace DalreZa.Droid.Services
             builder.SetSingleChoiceItems(options.Select(e => e.Value).ToArray(), -1, (o, e) =>
             {
                 callback?.Invoke(options[e.Which]);
-                alert.Hide();
+                alert.Dismiss();
             });
            
             alert = builder.Create();

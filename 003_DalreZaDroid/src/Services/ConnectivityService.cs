@@ -66,9 +66,12 @@ namespace DalreZa.Droid.Services
                     {
                         return false;
                     }
+                    // The connection goes to the address already resolved and gives up after
+                    // msTimeout.
                     using (Socket sock = new Socket(SocketType.Stream, ProtocolType.Tcp))
+                    using (var timeout = new CancellationTokenSource(msTimeout))
                     {
-                        await sock.ConnectAsync(host, port);
+                        await sock.ConnectAsync(address.Address.HostAddress, port, timeout.Token);
                         return true;
                     }
                 }
