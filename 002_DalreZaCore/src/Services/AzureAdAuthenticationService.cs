@@ -16,6 +16,8 @@ namespace DalreZa.Core.Services
 		readonly string ClientId = PELSARAWebServices.Instance.AzureAdClientId;
 		readonly string Authority = PELSARAWebServices.Instance.AzureAdAuthority;
 		readonly string[] scopes = PELSARAWebServices.Instance.AzureAdScopes;
+		// Sign-in and sign-out share this keychain group, so they read the same token cache on iOS.
+		readonly string KeychainSecurityGroup = "com.pelsara.xamarin.oi.checkstatus";
 
 		readonly IBrowserCookiesService browserCookiesService;
         readonly ILogger logger;
@@ -66,7 +68,7 @@ namespace DalreZa.Core.Services
 				IPublicClientApplication app = PublicClientApplicationBuilder
 					.Create(ClientId)
 					.WithRedirectUri($"msal{ClientId}://auth")
-					.WithIosKeychainSecurityGroup("com.pelsara.xamarin.oi.checkstatus")
+					.WithIosKeychainSecurityGroup(KeychainSecurityGroup)
 					.WithAuthority(AzureCloudInstance.AzurePublic, Authority, true)
 					.Build();
 
@@ -175,7 +177,7 @@ namespace DalreZa.Core.Services
             await logger.LogInfo("AAD.SignOut called");
 
             IPublicClientApplication app = PublicClientApplicationBuilder.Create(ClientId)
-				.WithIosKeychainSecurityGroup("com.pelsara.xamarin.oi.checkstatus")
+				.WithIosKeychainSecurityGroup(KeychainSecurityGroup)
 				.WithLogging(Log, LogLevel.Info, true)
 				.Build();
 

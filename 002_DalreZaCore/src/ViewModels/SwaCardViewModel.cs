@@ -148,10 +148,10 @@ namespace DalreZa.Core.ViewModels
 
         private void startHintTimer()
         {
-            // The callback runs on a thread-pool thread, not the UI thread; ShowSWAHint raises its
-            // change notification from there.
             // A timer left from an earlier appearance is stopped, so only the new one runs.
             swaHintTimer?.Dispose();
+            // The callback runs on a thread-pool thread, not the UI thread; ShowSWAHint raises its
+            // change notification from there.
             swaHintTimer = new System.Threading.Timer((x) =>
             {
                 // The period is 1000 ms, so the callback can run again each second until Dispose

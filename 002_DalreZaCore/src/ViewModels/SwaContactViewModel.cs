@@ -124,10 +124,10 @@ namespace DalreZa.Core.ViewModels
 
         private void startHintTimer()
         {
-            // This runs on a thread-pool thread; with a 1000 ms period it can fire again before
-            // Dispose stops it.
             // A timer left from an earlier appearance is stopped, so only the new one runs.
             swaHintTimer?.Dispose();
+            // This runs on a thread-pool thread; with a 1000 ms period it can fire again before
+            // Dispose stops it.
             swaHintTimer = new System.Threading.Timer((x) =>
             {
                 ShowSWAHint = false;
