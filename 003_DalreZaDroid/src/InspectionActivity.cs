@@ -34,19 +34,19 @@ namespace DalreZa.Droid
     {
         private SWARecyclerAdapter adapter;
         private View _view;
-        private IMvxInteraction<DalreZa.Core.Models.CheckListSelection> _mopInteraction;
-        public IMvxInteraction<DalreZa.Core.Models.CheckListSelection> CheckItemInteraction
+        private IMvxInteraction<DalreZa.Core.Models.CheckListSelection> _checkListInteraction;
+        public IMvxInteraction<DalreZa.Core.Models.CheckListSelection> CheckListInteraction
         {
-            get => _mopInteraction;
+            get => _checkListInteraction;
             // The setter unhooks the old interaction before it takes the new one, so rebinding
             // never leaves two handlers. A null value is not checked before the handler is
             // attached.
             set
             {
-                if (_mopInteraction != null)
-                    _mopInteraction.Requested -= OnMopInteractionRequested;
-                _mopInteraction = value;
-                _mopInteraction.Requested += OnMopInteractionRequested;
+                if (_checkListInteraction != null)
+                    _checkListInteraction.Requested -= OnCheckListInteractionRequested;
+                _checkListInteraction = value;
+                _checkListInteraction.Requested += OnCheckListInteractionRequested;
             }
         }
 
@@ -90,7 +90,7 @@ namespace DalreZa.Droid
             set.Bind(recycler_view_check_items).For(v => v.ItemsSource).To(vm => vm.CheckItems);
             // One-way binding pushes the view model's interaction into the property setter, which
             // hooks up the handler.
-            set.Bind(this).For(v => v.CheckItemInteraction).To(vm => vm.CheckListInteraction).OneWay();
+            set.Bind(this).For(v => v.CheckListInteraction).To(vm => vm.CheckListInteraction).OneWay();
             set.Bind(this).For(v => v.InteractionInfo).To(vm => vm.InfoInteraction).OneWay();
 
             set.Bind(text_view_check_list_prompt).For("Click").To(vm => vm.CheckListShowCommand);
@@ -158,7 +158,7 @@ namespace DalreZa.Droid
         /// Shows the check-list choices as an action sheet and sends the picked value to the
         /// selection's callback.
         /// </summary>
-        private void OnMopInteractionRequested(object sender, MvxValueEventArgs<DalreZa.Core.Models.CheckListSelection> eventArgs)
+        private void OnCheckListInteractionRequested(object sender, MvxValueEventArgs<DalreZa.Core.Models.CheckListSelection> eventArgs)
         {
             var question = eventArgs.Value;
 

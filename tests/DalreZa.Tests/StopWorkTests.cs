@@ -45,12 +45,12 @@ namespace DalreZa.Tests
             Assert.Equal("No vice president number is available.", notFound.Question);
             await Headless.Until(() => !card.ShowSWAHint);
 
-            card.ViewForntCommand.Execute();
+            card.ViewFrontCommand.Execute();
             await Headless.Until(() => app.Shown.OfType<SwaStopViewModel>().Count() == 2);
             Assert.Contains(card, app.Closed);
 
             await navigation.Navigate<SwaContactViewModel, bool>(false);
-            Assert.Equal("Call the OI hotline +1 555 0199", app.Last<SwaContactViewModel>().Button2Text);
+            Assert.Equal("Call the OI hotline +1 555 0199", app.Last<SwaContactViewModel>().OiHotLineText);
 
             var answer = navigation.Navigate<ConfirmDialogViewModel, CheckListItem, bool>(new CheckListItem());
             await Headless.Until(() => app.Shown.OfType<ConfirmDialogViewModel>().Any());

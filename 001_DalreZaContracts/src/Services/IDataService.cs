@@ -12,7 +12,7 @@ namespace DalreZa.Contracts.Services
 
         Task<UserProfile> GetUserUsingId(string id);
 
-        Task<UserProfile> GetUser(string userId);
+        Task<UserProfile> GetUser(string emailAddress);
 
         Task<IList<CheckList>> GetCheckLists(string userId);
 

@@ -43,7 +43,7 @@ namespace DalreZa.Core.Services
 
 		public DateTimeOffset ExpiresOn { get; private set; }
 
-		public string UserEmailAdd { get; set; }
+		public string UserEmailAddress { get; set; }
 
 		public async Task<bool> SignIn()
 		{
@@ -143,7 +143,7 @@ namespace DalreZa.Core.Services
 				ExpiresOn = result.ExpiresOn;
 				// Token, expiry and user name are set only on success; after a failure they keep
 				// their earlier values.
-				UserEmailAdd = result.Account.Username;
+				UserEmailAddress = result.Account.Username;
 
 				await logger.LogInfo($"Signed In Using AD: ExpiresOn='{ExpiresOn}' ");
 

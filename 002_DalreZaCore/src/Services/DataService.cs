@@ -42,8 +42,8 @@ namespace DalreZa.Core.Services
         public Task<UserProfile> GetUserUsingId(string id)
             => Send<UserProfile>(HttpMethod.Get, $"users/{id}", authorize: false);
 
-        public Task<UserProfile> GetUser(string userId)
-            => Send<UserProfile>(HttpMethod.Get, $"users/by-email/{Uri.EscapeDataString(userId)}", authorize: false);
+        public Task<UserProfile> GetUser(string emailAddress)
+            => Send<UserProfile>(HttpMethod.Get, $"users/by-email/{Uri.EscapeDataString(emailAddress)}", authorize: false);
 
         public Task<IList<CheckList>> GetCheckLists(string userId)
             => Send<IList<CheckList>>(HttpMethod.Get, $"users/{userId}/checklists");

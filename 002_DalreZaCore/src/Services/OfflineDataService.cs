@@ -26,7 +26,7 @@ namespace DalreZa.Core.Services
         }
 
         [Obsolete("Use ISettingsService.GetCurrentUser instead")]
-        public Task<UserProfile> GetUser(string userId) => throw new NotImplementedException("Use ISettingsService.GetCurrentUser instead");
+        public Task<UserProfile> GetUser(string emailAddress) => throw new NotImplementedException("Use ISettingsService.GetCurrentUser instead");
 
         public Task<Guid> GetUserIdAsync(string emailAddress)
         {
@@ -283,7 +283,7 @@ namespace DalreZa.Core.Services
             return await db.SaveChangesAsync() > 0;
         }
 
-        public Task<UserProfile> GetUserUsingId(string emailAddress)
+        public Task<UserProfile> GetUserUsingId(string id)
         {
             throw new NotImplementedException();
         }

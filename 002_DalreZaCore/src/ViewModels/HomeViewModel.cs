@@ -28,7 +28,7 @@ namespace DalreZa.Core.ViewModels
 		readonly IApiConfig config;
 
 		/// <summary>
-		/// Resolved on every access rather than injected, so SignIn and UserEmailAdd go to whatever
+		/// Resolved on every access rather than injected, so SignIn and UserEmailAddress go to whatever
 		/// instance the container returns at that moment.
 		/// </summary>
 		private IAzureAdAuthenticationService azureAdAuthenticationService => Mvx.IoCProvider.Resolve<IAzureAdAuthenticationService>();
@@ -119,7 +119,7 @@ namespace DalreZa.Core.ViewModels
 						return;
 
 					LoadingTextVisible = true;
-					user = await dataService.GetUser(azureAdAuthenticationService.UserEmailAdd);
+					user = await dataService.GetUser(azureAdAuthenticationService.UserEmailAddress);
 				}
 				else
 				{
@@ -148,7 +148,7 @@ namespace DalreZa.Core.ViewModels
 			{
 				AuthenticatingTextVisible = false;
 				// Names the email signed in with, or the id from the login link, that was looked up.
-				await logger.LogInfo("User " + (userId == Guid.Empty ? azureAdAuthenticationService.UserEmailAdd : userId.ToString()) + " not found");
+				await logger.LogInfo("User " + (userId == Guid.Empty ? azureAdAuthenticationService.UserEmailAddress : userId.ToString()) + " not found");
 				return;
 			}
 

@@ -86,7 +86,7 @@ namespace DalreZa.Core.ViewModels
         {
             base.ViewDisappearing();
             // Every close of this screen publishes SWAShownEvent, whether it closes through
-            // CloseCommand or ViewForntCommand.
+            // CloseCommand or ViewFrontCommand.
             messenger.Publish(new SWAShownEvent(this));
         }
 
@@ -95,7 +95,7 @@ namespace DalreZa.Core.ViewModels
             user = await settingsService.GetCurrentUser();
         }
 
-        public IMvxCommand ViewForntCommand
+        public IMvxCommand ViewFrontCommand
         {
             get
             {

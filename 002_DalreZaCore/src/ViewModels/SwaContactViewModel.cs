@@ -27,8 +27,8 @@ namespace DalreZa.Core.ViewModels
         // Fields
         UserProfile user;
 
-        string button2Text = string.Empty;
-        string button3Text = string.Empty;
+        string oiHotLineText = string.Empty;
+        string globalVPText = string.Empty;
         bool showSWAHint;
 
         /// <summary>
@@ -111,8 +111,8 @@ namespace DalreZa.Core.ViewModels
         {
             // The translated text is a format string with a {0} placeholder; a null number fills
             // it with an empty string.
-            Button3Text = string.Format(GetTranslation(GetType().Name, "CallGlobalVPText"), user.Settings.GlobalVpNo);
-            Button2Text = string.Format(GetTranslation(GetType().Name, "CallOiHotLineText"), user.Settings.HotLineNo); 
+            GlobalVPText = string.Format(GetTranslation(GetType().Name, "CallGlobalVPText"), user.Settings.GlobalVpNo);
+            OiHotLineText = string.Format(GetTranslation(GetType().Name, "CallOiHotLineText"), user.Settings.HotLineNo); 
         }
 
 
@@ -139,16 +139,16 @@ namespace DalreZa.Core.ViewModels
             }, null, timerHazardHintSec * 1000, 1000);
         }
 
-        public string Button2Text
+        public string OiHotLineText
         {
-            get { return button2Text; }
-            set { SetProperty(ref button2Text, value); }
+            get { return oiHotLineText; }
+            set { SetProperty(ref oiHotLineText, value); }
         }
 
-        public string Button3Text
+        public string GlobalVPText
         {
-            get { return button3Text; }
-            set { SetProperty(ref button3Text, value); }
+            get { return globalVPText; }
+            set { SetProperty(ref globalVPText, value); }
         }
 
         public enum CallType

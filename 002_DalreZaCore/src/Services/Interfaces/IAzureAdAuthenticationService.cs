@@ -4,7 +4,7 @@ namespace DalreZa.Core.Services.Interfaces
 {
     public interface IAzureAdAuthenticationService
     {
-        string UserEmailAdd { get; set; }
+        string UserEmailAddress { get; set; }
 
         Task<bool> SignIn();
     }
