@@ -16,7 +16,7 @@ namespace DalreZa.Droid
     {
         private IMvxInteraction<InformationQuestion> _interactionInfo;
 
-        public override void OnRequestPermissionsResult(int requestCode, string[] permissions, [GeneratedEnum] Android.Content.PM.Permission[] grantResults)
+        public override void OnRequestPermissionsResult(int requestCode, string[] permissions, [GeneratedEnum] Permission[] grantResults)
         {
             // Xamarin.Essentials needs the permission results forwarded, or its pending permission
             // requests never complete.

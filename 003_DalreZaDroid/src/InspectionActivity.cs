@@ -34,8 +34,8 @@ namespace DalreZa.Droid
     {
         private SWARecyclerAdapter adapter;
         private View _view;
-        private IMvxInteraction<DalreZa.Core.Models.CheckListSelection> _checkListInteraction;
-        public IMvxInteraction<DalreZa.Core.Models.CheckListSelection> CheckListInteraction
+        private IMvxInteraction<CheckListSelection> _checkListInteraction;
+        public IMvxInteraction<CheckListSelection> CheckListInteraction
         {
             get => _checkListInteraction;
             // The setter unhooks the old interaction before it takes the new one, so rebinding
@@ -130,7 +130,7 @@ namespace DalreZa.Droid
         /// here. The summary dialog warns if any item is hazardous and passes its callback back to
         /// the view model.
         /// </summary>
-        protected override void OnInfoInteractionRequested(object sender, MvxValueEventArgs<DalreZa.Contracts.Interactions.InformationQuestion> eventArgs)
+        protected override void OnInfoInteractionRequested(object sender, MvxValueEventArgs<InformationQuestion> eventArgs)
         {
             var questions = (IList<CheckListItem>)eventArgs.Value.Object;
             bool hasHazard = questions.Any(x => x.Status == CheckItemStatus.Red);
@@ -158,7 +158,7 @@ namespace DalreZa.Droid
         /// Shows the check-list choices as an action sheet and sends the picked value to the
         /// selection's callback.
         /// </summary>
-        private void OnCheckListInteractionRequested(object sender, MvxValueEventArgs<DalreZa.Core.Models.CheckListSelection> eventArgs)
+        private void OnCheckListInteractionRequested(object sender, MvxValueEventArgs<CheckListSelection> eventArgs)
         {
             var question = eventArgs.Value;
 

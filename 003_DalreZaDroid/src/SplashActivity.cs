@@ -31,7 +31,7 @@ namespace DalreZa.Droid
         {
             base.OnCreate(bundle);
 
-            Xamarin.Essentials.Platform.Init(this, bundle);
+            Platform.Init(this, bundle);
         }
 
         protected override void OnResume()

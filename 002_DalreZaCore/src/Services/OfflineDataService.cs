@@ -134,8 +134,7 @@ namespace DalreZa.Core.Services
 
                 // This returns the number of rows written. 0 can mean failure, a missing
                 // inspection, or that nothing changed.
-                var countAffected = await db.SaveChangesAsync();
-                return countAffected;
+                return await db.SaveChangesAsync();
             }
             catch (Exception exception)
             {

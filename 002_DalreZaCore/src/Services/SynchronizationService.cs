@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using AutoMapper;
@@ -201,7 +202,7 @@ namespace DalreZa.Core.Services
 								// The server assigns a new Id, so the local Id is kept to find and
 								// replace the local row.
 								var originalLocalId = updatedInspection.Id;
-								var items = mapper.Map<System.Collections.Generic.IList<Contracts.Models.CheckListItem>>(updatedInspection.Details);
+								var items = mapper.Map<IList<CheckListItem>>(updatedInspection.Details);
 								var newInspectionId = await apiDataService.CreateInspection(user.Id, updatedInspection.CheckListId, updatedInspection.CheckListName, items);
 								// Set before checking the result, so a failed create still raises
 								// InspectionHistoryDataChanged.
@@ -225,7 +226,7 @@ namespace DalreZa.Core.Services
 								break;
 							
 							case SynchronizationStatus.Updated:
-								var details = mapper.Map<System.Collections.Generic.IList<Contracts.Models.InspectionDetail>>(updatedInspection.Details);
+								var details = mapper.Map<IList<InspectionDetail>>(updatedInspection.Details);
 								var updateResult = await apiDataService.UpdateInspection(user.Id, updatedInspection.Id, updatedInspection.CheckListName, details);
 								// Any non-negative result counts as success; negative marks the
 								// inspection Failed.
@@ -243,7 +244,7 @@ namespace DalreZa.Core.Services
 								break;
 							
 							// continue skips to the next inspection; statuses other than New and
-							// Update are left unchanged.
+							// Updated are left unchanged.
 							default:
 								continue;
 						}

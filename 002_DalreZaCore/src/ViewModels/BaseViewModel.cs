@@ -13,7 +13,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using DalreZa.Contracts.Models;
 using MvvmCross.Plugin.Messenger;
-using DalreZa.Core.ViewModels;
 
 namespace DalreZa.Core.ViewModels
 {

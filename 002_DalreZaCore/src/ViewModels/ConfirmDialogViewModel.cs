@@ -6,7 +6,6 @@ using DalreZa.Contracts.Models;
 using DalreZa.Contracts.Services;
 using System.Threading.Tasks;
 using MvvmCross.Plugin.Messenger;
-using DalreZa.Core.ViewModels;
 
 namespace DalreZa.Core.ViewModels
 {

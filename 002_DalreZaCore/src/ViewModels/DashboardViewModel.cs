@@ -10,7 +10,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using DalreZa.Core.ViewModels;
 
 namespace DalreZa.Core.ViewModels
 {

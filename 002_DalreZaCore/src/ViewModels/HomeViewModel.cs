@@ -1,3 +1,4 @@
+using DalreZa.Contracts.Models;
 using DalreZa.Contracts.Services;
 using DalreZa.Core.Helpers;
 using DalreZa.Lang;
@@ -107,7 +108,7 @@ namespace DalreZa.Core.ViewModels
 					return;
 				}
 
-				var user = default(Contracts.Models.UserProfile);
+				var user = default(UserProfile);
 				// Guid.Empty means no user id came from navigation or settings, so the user must
 				// sign in.
 				if (this.userId == Guid.Empty)
@@ -142,7 +143,7 @@ namespace DalreZa.Core.ViewModels
 			}
 		}
 
-		private async Task LoadUserProfile(Contracts.Models.UserProfile user)
+		private async Task LoadUserProfile(UserProfile user)
 		{
 			if (user == null)
 			{
@@ -294,8 +295,7 @@ namespace DalreZa.Core.ViewModels
 			try
 			{
 				this.loginIsInProgress = true;
-				var isSignIn = await azureAdAuthenticationService.SignIn();
-				return isSignIn;
+				return await azureAdAuthenticationService.SignIn();
 			}
 			catch (Exception ex)
 			{

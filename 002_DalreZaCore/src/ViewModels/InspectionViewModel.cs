@@ -290,8 +290,8 @@ namespace DalreZa.Core.ViewModels
 
         private string GetAnswerString(CheckItemStatus checkItemStatus)
         {
-            // An unanswered item is compared as Yes. An untouched item in an edited inspection
-            // therefore matches a stored Yes answer, and needToSave does not report it.
+            // An unanswered item is compared as Yellow. An untouched item in an edited inspection
+            // therefore matches a stored Yellow answer, and needToSave does not report it.
             if (checkItemStatus == CheckItemStatus.None)
             {
                 return Status.Yellow.ToString();
@@ -570,7 +570,7 @@ namespace DalreZa.Core.ViewModels
 
         public void updateSWACard()
         {
-            // The card is visible while at least one item is answered No. A null list hides it.
+            // The card is visible while at least one item is answered Red. A null list hides it.
             SWACardVisible = CheckItems != null
                 && CheckItems.Where(chi => chi.Status == CheckItemStatus.Red).FirstOrDefault() != null;
             RaisePropertyChanged(() => SWACardVisible);
@@ -640,7 +640,7 @@ namespace DalreZa.Core.ViewModels
                             }
                         });
                     }
-                    // This refreshes the card right away for any status change. For a No answer
+                    // This refreshes the card right away for any status change. For a Red answer
                     // the dialog result can change it again later.
                     updateSWACard();
                 });

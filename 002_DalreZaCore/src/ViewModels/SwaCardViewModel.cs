@@ -152,7 +152,7 @@ namespace DalreZa.Core.ViewModels
             swaHintTimer?.Dispose();
             // The callback runs on a thread-pool thread, not the UI thread; ShowSWAHint raises its
             // change notification from there.
-            swaHintTimer = new System.Threading.Timer((x) =>
+            swaHintTimer = new Timer((x) =>
             {
                 // The period is 1000 ms, so the callback can run again each second until Dispose
                 // takes effect; setting false again is harmless.

@@ -128,7 +128,7 @@ namespace DalreZa.Core.ViewModels
             swaHintTimer?.Dispose();
             // This runs on a thread-pool thread; with a 1000 ms period it can fire again before
             // Dispose stops it.
-            swaHintTimer = new System.Threading.Timer((x) =>
+            swaHintTimer = new Timer((x) =>
             {
                 ShowSWAHint = false;
 

@@ -15,7 +15,7 @@ namespace DalreZa.Droid.Services
                 Vibrator v = (Vibrator)Application.Context.GetSystemService("vibrator");
                 // Vibration happens only on API 26 and above, because VibrationEffect does not
                 // exist below that; older devices return without vibrating.
-                if ((int)Build.VERSION.SdkInt >= 26)
+                if (Build.VERSION.SdkInt >= BuildVersionCodes.O)
                     v.Vibrate(VibrationEffect.CreateOneShot(miliSeconds, 10));
             });
         }

@@ -52,8 +52,7 @@ namespace DalreZa.Droid.Services
                 string json = sharedPreferences.GetString(key, string.Empty);
                 if (string.IsNullOrEmpty(json))
                     return new TSettings();
-                TSettings settings = JsonConvert.DeserializeObject<TSettings>(json);
-                return settings;
+                return JsonConvert.DeserializeObject<TSettings>(json);
             });
         }
 
