@@ -105,18 +105,18 @@ namespace DalreZa.Droid
             fadeIn.Interpolator = new DecelerateInterpolator();
             fadeIn.StartOffset = 1000; //1 second
             fadeIn.Duration = 1000; //1 second
-            fadeIn.RepeatCount = -1;
+            fadeIn.RepeatCount = Animation.Infinite;
 
             AlphaAnimation fadeOut = new AlphaAnimation(1.0f, 0.0f);
             fadeOut.Interpolator = new AccelerateInterpolator();
             fadeOut.StartOffset = 1000; //1 second
             fadeOut.Duration = 1000; //1 second
-            fadeOut.RepeatCount = -1;
+            fadeOut.RepeatCount = Animation.Infinite;
 
             AnimationSet animationSetFadeInFadeOut = new AnimationSet(false);
             animationSetFadeInFadeOut.AddAnimation(fadeIn);
             animationSetFadeInFadeOut.AddAnimation(fadeOut);
-            animationSetFadeInFadeOut.RepeatCount = -1; //repeats animation indefinitely
+            animationSetFadeInFadeOut.RepeatCount = Animation.Infinite; //repeats animation indefinitely
 
             view.Animation = animationSetFadeInFadeOut;
         }

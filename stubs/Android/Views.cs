@@ -82,6 +82,8 @@ namespace Android.Views.Animations
 
     public class Animation
     {
+        public const int Infinite = -1;
+
         public IInterpolator Interpolator { get; set; }
 
         public long StartOffset { get; set; }

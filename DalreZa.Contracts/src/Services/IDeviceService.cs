@@ -4,7 +4,7 @@ namespace DalreZa.Contracts.Services
 {
     public interface IDeviceService
     {
-        Task Vibrate(int miliSeconds);
+        Task Vibrate(int milliseconds);
         string Os { get; }
         string Device { get; }
         string Version { get; }

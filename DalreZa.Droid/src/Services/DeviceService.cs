@@ -8,7 +8,7 @@ namespace DalreZa.Droid.Services
 {
     public class DeviceService : IDeviceService
     {
-        public Task Vibrate(int miliSeconds)
+        public Task Vibrate(int milliseconds)
         {
             return Task.Run(() =>
             {
@@ -16,7 +16,7 @@ namespace DalreZa.Droid.Services
                 // Vibration happens only on API 26 and above, because VibrationEffect does not
                 // exist below that; older devices return without vibrating.
                 if (Build.VERSION.SdkInt >= BuildVersionCodes.O)
-                    v.Vibrate(VibrationEffect.CreateOneShot(miliSeconds, 10));
+                    v.Vibrate(VibrationEffect.CreateOneShot(milliseconds, 10));
             });
         }
 
