@@ -13,6 +13,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using DalreZa.Contracts.Models;
 using MvvmCross.Plugin.Messenger;
+using Xamarin.Essentials;
 
 namespace DalreZa.Core.ViewModels
 {
@@ -139,6 +140,31 @@ namespace DalreZa.Core.ViewModels
         protected void RemoveAllCommands()
         {
             Commands.Clear();
+        }
+
+        /// <summary>
+        /// Opens the dialer. A null, empty or blank number, or a device that cannot place calls,
+        /// raises phoneNotFound with the given text instead; the view shows it as a notice.
+        /// </summary>
+        protected void DialIfExists(string number, string text, MvxInteraction<InformationQuestion> phoneNotFound)
+        {
+            if (!string.IsNullOrWhiteSpace(number))
+            {
+                try
+                {
+                    PhoneDialer.Open(number);
+                    return;
+                }
+                catch (FeatureNotSupportedException)
+                {
+                }
+            }
+            phoneNotFound.Raise(new InformationQuestion
+            {
+                Question = text,
+                Title = GetTranslation(GetType().Name, "PhoneNotAvailableTitle"),
+                ConfirmText = GetTranslation("General", "OK")
+            });
         }
     }
 }

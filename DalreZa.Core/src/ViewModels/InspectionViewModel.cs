@@ -15,7 +15,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using Xamarin.Essentials;
 
 namespace DalreZa.Core.ViewModels
 {
@@ -733,42 +732,19 @@ namespace DalreZa.Core.ViewModels
             {
                 case CallType.SuperVisor:
                     noAvailableText = GetTranslation(GetType().Name, "Phone1NotAvailableText");
-                    DialIfExists(User.SupervisorPhoneNo, noAvailableText);
+                    DialIfExists(User.SupervisorPhoneNo, noAvailableText, PhoneNotFoundInteraction);
                     break;
                 case CallType.GlobalVp:
                     noAvailableText = GetTranslation(GetType().Name, "Phone3NotAvailableText");
                     // Here Settings may be null and then counts as no number. SetupButtons, by
                     // contrast, reads Settings directly.
-                    DialIfExists(User.Settings?.GlobalVpNo, noAvailableText);
+                    DialIfExists(User.Settings?.GlobalVpNo, noAvailableText, PhoneNotFoundInteraction);
                     break;
                 case CallType.OiHotline:
                     noAvailableText = GetTranslation(GetType().Name, "Phone2NotAvailableText");
-                    DialIfExists(User.Settings?.HotLineNo, noAvailableText);
+                    DialIfExists(User.Settings?.HotLineNo, noAvailableText, PhoneNotFoundInteraction);
                     break;
             }
-        }
-
-        private void DialIfExists(string number, string text)
-        {
-            // An empty, blank or missing number, or a device that cannot place calls, shows an
-            // information message instead of opening the dialer.
-            if (!string.IsNullOrWhiteSpace(number))
-            {
-                try
-                {
-                    PhoneDialer.Open(number);
-                    return;
-                }
-                catch (FeatureNotSupportedException)
-                {
-                }
-            }
-            PhoneNotFoundInteraction.Raise(new InformationQuestion
-            {
-                Question = text,
-                Title = GetTranslation(GetType().Name, "PhoneNotAvailableTitle"),
-                ConfirmText = GetTranslation("General", "OK"),
-            });
         }
 
         #endregion

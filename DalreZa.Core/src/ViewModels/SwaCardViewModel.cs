@@ -9,7 +9,6 @@ using DalreZa.Contracts.Interactions;
 using DalreZa.Contracts.Models;
 using DalreZa.Contracts.Services;
 using DalreZa.Core.Events;
-using Xamarin.Essentials;
 
 namespace DalreZa.Core.ViewModels
 {
@@ -202,44 +201,19 @@ namespace DalreZa.Core.ViewModels
             {
                 case CallType.SuperVisor:
                     errorText = GetTranslation(GetType().Name, "Phone1NotAvailableText");
-                    dialIfExists(user.SupervisorPhoneNo, errorText);
+                    DialIfExists(user.SupervisorPhoneNo, errorText, PhoneNotFoundInteraction);
                     break;
 
                 case CallType.GlobalVp:
                     errorText = GetTranslation(GetType().Name, "Phone3NotAvailableText");
-                    dialIfExists(user.Settings?.GlobalVpNo, errorText);
+                    DialIfExists(user.Settings?.GlobalVpNo, errorText, PhoneNotFoundInteraction);
                     break;
 
                 case CallType.OiHotline:
                     errorText = GetTranslation(GetType().Name, "Phone2NotAvailableText");
-                    dialIfExists(user.Settings?.HotLineNo, errorText);
+                    DialIfExists(user.Settings?.HotLineNo, errorText, PhoneNotFoundInteraction);
                     break;
             }
-        }
-
-        private void dialIfExists(string number, string text)
-        {
-            // Null, empty and blank numbers count as "no number", and so does a device that cannot
-            // place calls.
-            if (!string.IsNullOrWhiteSpace(number))
-            {
-                try
-                {
-                    PhoneDialer.Open(number);
-                    return;
-                }
-                catch (FeatureNotSupportedException)
-                {
-                }
-            }
-            // The view subscribes to this interaction to show the notice; the title and OK
-            // text are looked up per call.
-            PhoneNotFoundInteraction.Raise(new InformationQuestion
-            {
-                Question = text,
-                Title = GetTranslation(GetType().Name, "PhoneNotAvailableTitle"),
-                ConfirmText = GetTranslation("General", "OK")
-            });
         }
     }
 }

@@ -9,7 +9,6 @@ using DalreZa.Contracts.Interactions;
 using DalreZa.Contracts.Models;
 using DalreZa.Contracts.Services;
 using DalreZa.Core.Events;
-using Xamarin.Essentials;
 
 namespace DalreZa.Core.ViewModels
 {
@@ -170,43 +169,19 @@ namespace DalreZa.Core.ViewModels
             {
                 case CallType.SuperVisor:
                     errorText = GetTranslation(GetType().Name, "Phone1NotAvailableText");
-                    dialIfExists(user.SupervisorPhoneNo, errorText);
+                    DialIfExists(user.SupervisorPhoneNo, errorText, PhoneNotFoundInteraction);
                     break;
 
                 case CallType.GlobalVp:
                     errorText = GetTranslation(GetType().Name, "Phone3NotAvailableText");
-                    dialIfExists(user.Settings?.GlobalVpNo, errorText);
+                    DialIfExists(user.Settings?.GlobalVpNo, errorText, PhoneNotFoundInteraction);
                     break;
 
                 case CallType.OiHotline:
                     errorText = GetTranslation(GetType().Name, "Phone2NotAvailableText");
-                    dialIfExists(user.Settings?.HotLineNo, errorText);
+                    DialIfExists(user.Settings?.HotLineNo, errorText, PhoneNotFoundInteraction);
                     break;
             }
-        }
-
-        private void dialIfExists(string number, string text)
-        {
-          
-            // Null, empty or blank numbers, or a device that cannot place calls, raise the notice
-            // instead of opening the dialer.
-            if (!string.IsNullOrWhiteSpace(number))
-            {
-                try
-                {
-                    PhoneDialer.Open(number);
-                    return;
-                }
-                catch (FeatureNotSupportedException)
-                {
-                }
-            }
-            PhoneNotFoundInteraction.Raise(new InformationQuestion
-            {
-                Question = text, 
-                Title = GetTranslation(GetType().Name, "PhoneNotAvailableTitle"),
-                ConfirmText = GetTranslation("General", "OK")
-            });
         }
 
     }
